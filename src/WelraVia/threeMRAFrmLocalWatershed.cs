@@ -811,7 +811,7 @@ namespace org.renlarex.watershed.spatial.forms
                 this.WriteLWSResultsToDBF();
                 this.UpdateProcessingMessage("Local Watershed results saved: " + pathToLWSResults);
 
-            myGeoUI.SetCursor();
+            completeUseCase(true);
         }
 
         #endregion
@@ -848,7 +848,7 @@ namespace org.renlarex.watershed.spatial.forms
                 DataGridViewRow dgvr = this.dgvResults.SelectedRows[0];
                 int idx = Convert.ToInt32(dgvr.Cells[threeMRAGlobals.ShapeIndexField].Value);
 
-                if (idx > 0)
+                if (idx > -1)
                 {
                     this.gui.MyMapWinInstance.View.SelectedShapes.AddByIndex(idx, this.gui.MyMapWinInstance.View.SelectColor);
                 }
