@@ -43,14 +43,11 @@ namespace BitFactory.Logging
         void Log(string severity, string category, string message)
         {
             string line = DateTime.Now.ToString("s") + " " + severity + " [" + category + "] " + message;
-            lock (Lines)
+            Lines.Add(line);
+            Console.WriteLine(line);
+            if (!String.IsNullOrEmpty(_logFilePath))
             {
-                Lines.Add(line);
-                Console.WriteLine(line);
-                if (!String.IsNullOrEmpty(_logFilePath))
-                {
-                    File.AppendAllText(_logFilePath, line + Environment.NewLine);
-                }
+                File.AppendAllText(_logFilePath, line + Environment.NewLine);
             }
         }
     }

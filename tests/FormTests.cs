@@ -95,6 +95,10 @@ namespace org.renlarex.tests
             Assert.Equal("16200", db.getStdVariableValues("site layout", "SL-AutoGen", "std_SrcLWSSubAreaArea")["1,2"]);
             Assert.Equal(new Dictionary<string, string> { { "1,1", "1" }, { "2,1", "2" } },
                 db.getStdVariableValues("site layout", "SL-AutoGen", "std_WBNRchSrcLWSIndex"));
+            Assert.Equal(new Dictionary<string, string> { { "1", "1" }, { "2", "1" } },
+                db.getStdVariableValues("site layout", "SL-AutoGen", "std_SrcLWSSubAreaIndex"));
+            Assert.Equal(new Dictionary<string, string> { { "1,1", "1" }, { "2,1", "1" } },
+                db.getStdVariableValues("site layout", "SL-AutoGen", "std_WBNRchSrcLWSFrac"));
             double theta = (Math.Atan(0.072) + Math.Atan(0.0985) + Math.Atan(0.042)) / 3 * 180 / Math.PI;
             Assert.Equal(theta, Double.Parse(db.getStdVariableValues("LAU", "LAU-AutoGen", "std_Theta")["2"]), 6);
 

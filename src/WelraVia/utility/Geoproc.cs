@@ -179,13 +179,30 @@ namespace org.renlarex.utility
                 }
             }
 
+            // each zone's cells under "Value|Zone|COMID", in the order they are written
+            var zoneCells = new Dictionary<string, List<Geometry>>();
+            var zoneSlopes = new Dictionary<string, double>();
             double[,] slope = elevation.SlopeInPercent(zFactor);
-            var zones = new List<Tuple<string, string, string, Func<int, int, bool>>>();
-            zones.Add(Tuple.Create("1", "INITIATION", String.Empty, (Func<int, int, bool>)((r, c) => zone[r, c] == 1)));
-            zones.Add(Tuple.Create("3", "INFLOW", String.Empty, (Func<int, int, bool>)((r, c) => zone[r, c] == 3)));
-            foreach (string comid in outflowCOMID.Cast<string>().Where(c => c != null).Distinct().OrderBy(c => c))
+            var keys = new List<string> { "1|INITIATION|", "3|INFLOW|" };
+            keys.AddRange(outflowCOMID.Cast<string>().Where(c => c != null).Distinct().OrderBy(c => c).Select(c => "2|OUTFLOW|" + c));
+            for (int row = 0; row < d8.Rows; row++)
             {
-                zones.Add(Tuple.Create("2", "OUTFLOW", comid, (Func<int, int, bool>)((r, c) => outflowCOMID[r, c] == comid)));
+                for (int col = 0; col < d8.Cols; col++)
+                {
+                    string key = zone[row, col] == 1 ? keys[0] : zone[row, col] == 3 ? keys[1]
+                        : zone[row, col] == 2 ? "2|OUTFLOW|" + outflowCOMID[row, col] : null;
+                    if (key == null)
+                    {
+                        continue;
+                    }
+                    if (!zoneCells.ContainsKey(key))
+                    {
+                        zoneCells[key] = new List<Geometry>();
+                        zoneSlopes[key] = 0;
+                    }
+                    zoneCells[key].Add(factory.ToGeometry(d8.CellEnvelope(row, col)));
+                    zoneSlopes[key] += slope[row, col];
+                }
             }
 
             Shapefile result = AddShapefileClass.CreateNewShapefile("POLYGON", resultPath);
@@ -196,33 +213,17 @@ namespace org.renlarex.utility
             table.AddField(result, "COMID", "STRING", 20, 0);
             table.AddField(result, "Zone", "STRING", 30, 0);
             result.StartEditingShapes(true, null);
-            foreach (var z in zones)
+            foreach (string key in keys.Where(k => zoneCells.ContainsKey(k)))
             {
-                var cells = new List<Geometry>();
-                double slopeSum = 0;
-                for (int row = 0; row < d8.Rows; row++)
-                {
-                    for (int col = 0; col < d8.Cols; col++)
-                    {
-                        if (z.Item4(row, col))
-                        {
-                            cells.Add(factory.ToGeometry(d8.CellEnvelope(row, col)));
-                            slopeSum += slope[row, col];
-                        }
-                    }
-                }
-                if (cells.Count == 0)
-                {
-                    continue;
-                }
-                Geometry area = factory.BuildGeometry(cells).Union();
+                string[] attributes = key.Split('|');
+                Geometry area = factory.BuildGeometry(zoneCells[key]).Union();
                 int shapeIndex = result.NumShapes;
                 result.EditInsertShape(new Shape { Geometry = area }, ref shapeIndex);
-                result.EditCellValue(0, shapeIndex, z.Item1);
+                result.EditCellValue(0, shapeIndex, attributes[0]);
                 result.EditCellValue(1, shapeIndex, area.Area);
-                result.EditCellValue(2, shapeIndex, slopeSum / cells.Count);
-                result.EditCellValue(3, shapeIndex, z.Item3);
-                result.EditCellValue(4, shapeIndex, z.Item2);
+                result.EditCellValue(2, shapeIndex, zoneSlopes[key] / zoneCells[key].Count);
+                result.EditCellValue(3, shapeIndex, attributes[2]);
+                result.EditCellValue(4, shapeIndex, attributes[1]);
             }
             result.Projection = projection;
             return result.StopEditingShapes(true, true, null);
