@@ -172,7 +172,11 @@ namespace org.renlarex.utility
                     }
                     cell = d8.Downstream(row, col);
                 }
-                foreach (int[] onPath in path.Where(c => comid != null))
+                if (comid == null)
+                {
+                    continue;
+                }
+                foreach (int[] onPath in path)
                 {
                     zone[onPath[0], onPath[1]] = 2;
                     outflowCOMID[onPath[0], onPath[1]] = comid;
