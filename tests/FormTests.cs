@@ -150,6 +150,23 @@ namespace org.renlarex.tests
         }
 
         [Fact]
+        public void ConnectivityDataWithADateFieldIsLoaded()
+        {
+            string subbasins = Path.Combine(project, threeMRAGlobals.WatershedSubbasinResults);
+            Table table = new Table(logger);
+            System.Data.DataTable dt = table.GetMapWindowTableAsDataTable(table.OpenTable(subbasins));
+            dt.Columns.Add("UPDATED", typeof(DateTime));
+            dt.Rows[0]["UPDATED"] = new DateTime(2020, 5, 1);
+            table.SaveDataTableAsDBF(dt, subbasins);
+
+            frmLocalWatershed form = Calculate();
+
+            Assert.Equal("Completed", CatalogStatus());
+            Assert.Equal(new DateTime(2020, 5, 1), table.GetMapWindowTableAsDataTable(table.OpenTable(subbasins)).Rows[0]["UPDATED"]);
+            form.Close();
+        }
+
+        [Fact]
         public void PreviousAndNextListenersFire()
         {
             frmLocalWatershed form = Open();

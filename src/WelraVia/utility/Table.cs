@@ -91,14 +91,15 @@ namespace org.renlarex.utility
             {
                 foreach (DbfField field in reader.Fields)
                 {
-                    tbl._rows.Columns.Add(field.Name, field.FieldType == DbfType.Character ? typeof(string) : typeof(double));
+                    tbl._rows.Columns.Add(field.Name, field.FieldType == DbfType.Character ? typeof(string)
+                        : field.FieldType == DbfType.Date ? typeof(DateTime) : typeof(double));
                 }
                 while (reader.Read(out bool deleted))
                 {
                     if (!deleted)
                     {
                         tbl._rows.Rows.Add(reader.Fields.Select(f => f.Value == null ? DBNull.Value
-                            : f.FieldType == DbfType.Character ? f.Value : Convert.ToDouble(f.Value)).ToArray());
+                            : f.FieldType == DbfType.Character || f.FieldType == DbfType.Date ? f.Value : Convert.ToDouble(f.Value)).ToArray());
                     }
                 }
             }
@@ -114,13 +115,13 @@ namespace org.renlarex.utility
         }
 
         /// <summary>
-        /// writes a DataTable to a dBase file: text columns as character fields, the others as numbers
+        /// writes a DataTable to a dBase file: text columns as character fields, dates as date fields, the others as numbers
         /// </summary>
         public bool SaveDataTableAsDBF(DataTable dt, String dbfPath)
         {
             DbfField[] fields = dt.Columns.Cast<DataColumn>().Select(c => c.DataType == typeof(string)
                 ? new DbfCharacterField(c.ColumnName, Math.Max(1, dt.Rows.Cast<DataRow>().Select(r => Convert.ToString(r[c]).Length).DefaultIfEmpty(1).Max()))
-                : (DbfField)new DbfNumericDoubleField(c.ColumnName)).ToArray();
+                : c.DataType == typeof(DateTime) ? new DbfDateField(c.ColumnName) : (DbfField)new DbfNumericDoubleField(c.ColumnName)).ToArray();
             using (DbfWriter writer = new DbfWriter(dbfPath, fields, Encoding.UTF8))
             {
                 foreach (DataRow row in dt.Rows)
@@ -128,7 +129,8 @@ namespace org.renlarex.utility
                     for (int i = 0; i < fields.Length; i++)
                     {
                         object value = row[i];
-                        writer.Fields[i].Value = value is DBNull ? null : fields[i] is DbfCharacterField ? Convert.ToString(value) : (object)Convert.ToDouble(value);
+                        writer.Fields[i].Value = value is DBNull ? null : fields[i] is DbfCharacterField ? Convert.ToString(value)
+                            : fields[i] is DbfDateField ? value : (object)Convert.ToDouble(value);
                     }
                     writer.Write();
                 }
