@@ -88,8 +88,6 @@ namespace org.renlarex.watershed.spatial
             // stat record
             string dbPath = ProjectPath + System.IO.Path.DirectorySeparatorChar + threeMRAGlobals.CatalogXMLPath;
 
-            string _GTMTime = System.Convert.ToString(DateTime.Now.ToLocalTime());           
-            
             XML.writeDatasourceMetadata(dbPath, datasourcename, "relpath", datasourcefilepath,
                 true, myLogger);
         }
@@ -157,7 +155,6 @@ namespace org.renlarex.watershed.spatial
             this._projectPath = projectPath;
             this._myDB = DB;
             this.haveSource = source_yn;
-            string dbPath = ProjectPath + Path.DirectorySeparatorChar + threeMRAGlobals.CatalogXMLPath;
             myAssignedUCName = myDB.getConstructedUCName("12");
         }
 

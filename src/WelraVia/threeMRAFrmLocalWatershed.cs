@@ -71,8 +71,6 @@ namespace org.renlarex.watershed.spatial.forms
 
         private bool setPaths()
         {
-            bool rtnval = false;
-
             String elevByAOIPath = gui.ProjectPath + System.IO.Path.DirectorySeparatorChar + threeMRAGlobals.ClipElevByAOIPath;
             pathToD8Grid = gui.ProjectPath + System.IO.Path.DirectorySeparatorChar + threeMRAGlobals.D8FlowDirectionGrid;
             if (!File.Exists(pathToD8Grid))
@@ -135,9 +133,7 @@ namespace org.renlarex.watershed.spatial.forms
 
             pathToLWSResults = this.gui.ProjectPath + System.IO.Path.DirectorySeparatorChar + threeMRAGlobals.LWSResults;
 
-            rtnval = true;
-
-            return rtnval;
+            return true;
         }
         #endregion
 
@@ -503,8 +499,7 @@ namespace org.renlarex.watershed.spatial.forms
         }
         private void ChangeLabelColor(Label lbl, String status)
         {
-            String status2 = status.ToUpper();
-            switch (status2)
+            switch (status.ToUpper())
             {
                 case "START":
                     lbl.BackColor = Color.Red;
