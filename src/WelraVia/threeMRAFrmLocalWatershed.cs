@@ -301,7 +301,7 @@ namespace org.renlarex.watershed.spatial.forms
             totalLWS--;
             indexLocalWatershedSubAreas();
             symbolizeModelSubAreaShapefile();
-            this.myGeoUtility.removeMapLayer("Local Watershed");
+            this.myGeoUtility.removeMapLayer(this.layerLWS);
 
             return true;
         }
