@@ -722,21 +722,21 @@ namespace org.renlarex.watershed.spatial.forms
         {
             try
             {
-                string Pathtoshp = gui.ProjectPath + System.IO.Path.DirectorySeparatorChar + threeMRAGlobals.WatershedSubbasinResults;
+                string pathToTable = gui.ProjectPath + System.IO.Path.DirectorySeparatorChar + threeMRAGlobals.WatershedSubbasinResults;
 
-                Table dt = table.OpenTable(Pathtoshp);
+                Table dt = table.OpenTable(pathToTable);
                 if (dt == null || dt.NumRows < 1)
                 {
-                    myLogger.LogError("GUI", "Connectivity data file was not found or contains no records: " + Pathtoshp);
+                    myLogger.LogError("GUI", "Connectivity data file was not found or contains no records: " + pathToTable);
                     return false;
                 }
                 this.aoiCatchments = table.GetMapWindowTableAsDataTable(dt);
 
-                Pathtoshp = gui.ProjectPath + System.IO.Path.DirectorySeparatorChar + threeMRAGlobals.WaterNetworkResults;
-                dt = table.OpenTable(Pathtoshp);
+                pathToTable = gui.ProjectPath + System.IO.Path.DirectorySeparatorChar + threeMRAGlobals.WaterNetworkResults;
+                dt = table.OpenTable(pathToTable);
                 if (dt == null || dt.NumRows < 1)
                 {
-                    myLogger.LogError("GUI", "Connectivity data file was not found or contains no records: " + Pathtoshp);
+                    myLogger.LogError("GUI", "Connectivity data file was not found or contains no records: " + pathToTable);
                     return false;
                 }
                 this.aoiReaches = table.GetMapWindowTableAsDataTable(dt);
