@@ -7,7 +7,6 @@ using org.renlarex.useCase;
 using org.renlarex.watershed.spatial.forms;
 
 using BitFactory.Logging;
-using System.IO;
 
 namespace org.renlarex.watershed.spatial
 {
